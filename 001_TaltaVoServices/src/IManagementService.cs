@@ -43,10 +43,10 @@ namespace TaltaVo.Services
         /// Creating a group reuses the update request and response types.
         /// </summary>
         [OperationContract]
-        UpdateDeviceGroupResponse CreateDeviceGroup(UpdateDeviceGroupRequest updateRequest);
+        UpdateDeviceGroupResponse CreateDeviceGroup(UpdateDeviceGroupsRequest updateRequest);
 
         [OperationContract]
-        UpdateDeviceGroupResponse UpdateGroupMembers(UpdateDeviceGroupRequest request);
+        UpdateDeviceGroupResponse UpdateGroupMembers(UpdateDeviceGroupsRequest request);
 
         [OperationContract]
         HardwareSettingsResponse GetHardwareSettings(HardwareSettingsRequest request);

@@ -50,6 +50,10 @@ namespace TaltaVo.Services.Managers
                     return;
                 }
                 
+                var ns = new XmlNamespaceManager(availableDoc.NameTable);
+                ns.AddNamespace("v", availableDoc.DocumentElement.GetNamespaceOfPrefix("v"));
+                ns.AddNamespace("t", availableDoc.DocumentElement.GetNamespaceOfPrefix("t"));
+
                 var availableStreamsNodes = availableDoc.DocumentElement.SelectNodes("StreamsAvailable/StreamAvailable");
                 if (availableStreamsNodes == null)
                 {
@@ -79,10 +83,10 @@ namespace TaltaVo.Services.Managers
 
                     var hwid = scope.Attributes?["Hwid"]?.InnerText;
 
-                    var streamType = scope.SelectSingleNode("Codec" + nodeXTokenConfiguration);
+                    var streamType = scope.SelectSingleNode("Codec" + nodeXTokenConfiguration, ns);
                     if (streamType == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeSTTokenConfiguration);
+                        streamType = scope.SelectSingleNode("Codec" + nodeSTTokenConfiguration, ns);
                     }
                     // Each looked-up node carries its data in a child element named Value, not in
                     // its own text.
@@ -91,15 +95,15 @@ namespace TaltaVo.Services.Managers
                     streamType = scope.SelectSingleNode("Codec" + nodeencoding);
                     var streamFps = streamType?["Value"]?.InnerText;
 
-                    streamType = scope.SelectSingleNode("Codec" + nodeHeight);
+                    streamType = scope.SelectSingleNode("Codec" + nodeHeight, ns);
                     if (streamType == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeWidth);
+                        streamType = scope.SelectSingleNode("Codec" + nodeWidth, ns);
                     }
 
                     if (streamType == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodewt);
+                        streamType = scope.SelectSingleNode("Codec" + nodewt, ns);
                     }
 
                     //To get stream resolution
@@ -121,10 +125,10 @@ namespace TaltaVo.Services.Managers
                     }
                     else
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeht);
+                        streamType = scope.SelectSingleNode("Codec" + nodeht, ns);
                         var encWidth = streamType?["Value"]?.InnerText;
 
-                        streamType = scope.SelectSingleNode("Codec" + nodefps);
+                        streamType = scope.SelectSingleNode("Codec" + nodefps, ns);
                         var encHeight = streamType?["Value"]?.InnerText;
                         // The two parts are joined only when both are present, e.g. "1920" and
                         // "1080" become "1920, 1080"; otherwise the resolution stays empty.
@@ -135,13 +139,13 @@ namespace TaltaVo.Services.Managers
                         resolutionValue = streamResolution;
                     }
 
-                    streamType = scope.SelectSingleNode("Codec" + nodefpst);
+                    streamType = scope.SelectSingleNode("Codec" + nodefpst, ns);
                     if (streamType == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeSM);
+                        streamType = scope.SelectSingleNode("Codec" + nodeSM, ns);
                         if (streamType == null)
                         {
-                            streamType = scope.SelectSingleNode("Codec" + nodeSMT);
+                            streamType = scope.SelectSingleNode("Codec" + nodeSMT, ns);
                         }
                     }
 
