@@ -53,7 +53,7 @@ namespace TaltaVo.Tests
 
             Assert.Equal(StatusCode.Success, response.Status);
             var server = response.ServerModels.Single(item => item.Id == serverId);
-            Assert.Equal("http://recorder.local:7563", server.WebserviceUrl, StringComparer.InvariantCultureIgnoreCase);
+            Assert.Equal("http://recorder.local:7563", server.WebserviceUrl);
             Assert.Equal("https://recorder2.local:443/", response.ServerModels.Single(item => item.Id == otherId).WebserviceUrl);
             Assert.Equal(new[] { 2, 1, 1, 2, 1, 1 }, new[] { server.HardwareCount, server.HardwareEnabledCount, server.HardwareDisabledCount, server.DeviceCount, server.DeviceEnabledCount, server.CameraDisabledCount });
             var storage = Assert.Single(server.RecordingStorages);

@@ -307,7 +307,7 @@ namespace TaltaVo.Services.Managers
                                     var webserviceUrl = service.webserver_uri;
                                     if (string.IsNullOrEmpty(webserviceUrl))
                                     {
-                                        webserviceUrl = string.Format("Http://{0}:{1}", service.webserver_hostname, service.webserver_port);
+                                        webserviceUrl = string.Format("http://{0}:{1}", service.webserver_hostname, service.webserver_port);
                                     }
                                     server.WebserviceUrl = webserviceUrl;
                                 }
