@@ -80,6 +80,19 @@ CREATE TABLE IF NOT EXISTS tokens (
     expires_utc DATETIME NOT NULL
 );
 
+CREATE TABLE IF NOT EXISTS device_groups (
+    id VARCHAR(36) NOT NULL PRIMARY KEY,
+    parentid VARCHAR(36) NULL,
+    name VARCHAR(256) NOT NULL,
+    INDEX ix_device_groups_parent (parentid)
+);
+
+CREATE TABLE IF NOT EXISTS device_group_members (
+    groupid VARCHAR(36) NOT NULL,
+    deviceid VARCHAR(36) NOT NULL,
+    PRIMARY KEY (groupid, deviceid)
+);
+
 DELIMITER //
 
 CREATE OR REPLACE PROCEDURE CMS_ServerBrowserQuery(IN IncludeDevices BOOLEAN)

@@ -11,7 +11,7 @@ namespace TaltaVo.Tests
     public class MockListingTests
     {
         /// <summary>
-        /// Runs the listing in an application domain whose App.config says UseMock = "true".
+        /// Runs the listings in an application domain whose App.config says UseMock = "true".
         /// </summary>
         public class MockRunner : MarshalByRefObject
         {
@@ -22,10 +22,16 @@ namespace TaltaVo.Tests
                 return new[] { response.Status.ToString(), response.DeviceModels.Count.ToString(), linked.ToString() }
                     .Concat(response.ServerModels.Select(item => item.Name)).ToArray();
             }
+
+            public string[] ListGroups(string token)
+            {
+                var response = DeviceGroupManager.GetDeviceGroups(new DeviceGroupsRequest { Token = token });
+                return new[] { response.Status.ToString() }.Concat(response.DeviceGroupModels.Select(item => item.Name)).ToArray();
+            }
         }
 
         [Fact]
-        public void GetHardware_WithUseMockAnswersWithGeneratedServersAndDevices()
+        public void Listings_WithUseMockAnswerWithGeneratedData()
         {
             var token = TestDb.StoreToken();
             var configFile = Path.Combine(Path.GetTempPath(), "TaltaVo.Tests.mock.config");
@@ -42,6 +48,11 @@ namespace TaltaVo.Tests
                 Assert.Equal(bool.TrueString, answer[2]);
                 Assert.All(answer.Skip(3), name => Assert.StartsWith("Server #", name));
                 Assert.Throws<AccessViolationException>(() => runner.ListHardware("unknown"));
+
+                var groups = runner.ListGroups(token);
+                Assert.Equal(StatusCode.Success.ToString(), groups[0]);
+                Assert.Contains("Group-1", groups);
+                Assert.All(groups.Skip(1), name => Assert.Matches("^(Child)?Group-[0-9]+$", name));
             }
             finally
             {

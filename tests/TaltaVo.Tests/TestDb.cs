@@ -1,5 +1,6 @@
 using Dapper;
 using System;
+using System.Linq;
 using TaltaVo.Services.Providers;
 using Xunit;
 
@@ -25,6 +26,14 @@ namespace TaltaVo.Tests
             using (var con = SqlConnectionProvider.GetCommonConnection())
             {
                 return con.ExecuteScalar<T>(sql, values);
+            }
+        }
+
+        public static T[] Query<T>(string sql, object values = null)
+        {
+            using (var con = SqlConnectionProvider.GetCommonConnection())
+            {
+                return con.Query<T>(sql, values).ToArray();
             }
         }
 
