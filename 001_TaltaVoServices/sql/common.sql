@@ -93,6 +93,14 @@ CREATE TABLE IF NOT EXISTS device_group_members (
     PRIMARY KEY (groupid, deviceid)
 );
 
+CREATE TABLE IF NOT EXISTS overflows (
+    id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    deviceid VARCHAR(36) NOT NULL,
+    started DATETIME NOT NULL,
+    ended DATETIME NOT NULL,
+    INDEX ix_overflows_started (started)
+);
+
 DELIMITER //
 
 CREATE OR REPLACE PROCEDURE CMS_ServerBrowserQuery(IN IncludeDevices BOOLEAN)

@@ -161,6 +161,44 @@ namespace TaltaVo.Services.Managers
 
         }
 
+        public static DeleteHardwareResponse DeleteHardware(DeleteHardwareRequest request)
+        {
+            if (!TokenValidationProvider.IsTokenValid(request.Token))
+            {
+                throw new AccessViolationException("Access denied");
+            }
+
+            var response = new DeleteHardwareResponse();
+
+            try
+            {
+                Logger.InfoFormat("Delete {0} hardware", request.HardwareIds.Count);
+
+                if (request.HardwareIds.Any())
+                {
+                    using (var con = SqlConnectionProvider.GetCommonConnection())
+                    {
+                        con.Open();
+                        using (var tx = con.BeginTransaction())
+                        {
+                            con.Execute("DELETE FROM devices WHERE hardwareid IN @ids", new { ids = request.HardwareIds }, tx);
+                            con.Execute("DELETE FROM hardware WHERE pkid IN @ids", new { ids = request.HardwareIds }, tx);
+                            tx.Commit();
+                        }
+                    }
+                }
+
+                response.Status = Enum.StatusCode.Success;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                response.Status = Enum.StatusCode.Failure;
+            }
+
+            return response;
+        }
+
         // MARK:- Private Methods
 
         private static GetHardwareListResponse GetHardwareAndDeviceListings(HardwareListingRequest request)
