@@ -79,6 +79,7 @@ namespace TaltaVo.Tests
 
                 Assert.Equal(StatusCode.Success, response.Status);
                 Assert.Equal("http://localhost:7563", response.ServerModels.Single(item => item.Id == serverId).WebserviceUrl);
+                Assert.Equal(StatusCode.Success, client.GetOverflowAudit(new AuditRequest { Token = token }).Status);
                 Assert.ThrowsAny<FaultException>(() => client.GetServerStatistics(new ServerStatisticsRequest { Token = "unknown" }));
             }
         }

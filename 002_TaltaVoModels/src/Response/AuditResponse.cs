@@ -4,12 +4,12 @@ using TaltaVo.Models.Enum;
 namespace TaltaVo.Models.Response
 {
     /// <summary>
-    /// It carries DataContract but Status has no DataMember attribute, so the
-    /// DataContractSerializer leaves Status out.
+    /// The status of an overflow audit.
     /// </summary>
     [DataContract]
     public class AuditResponse
     {
+        [DataMember]
         public StatusCode Status { get; set; }
     }
 }
