@@ -124,7 +124,7 @@ BEGIN
     SELECT pkid, webserver_hostname, webserver_port, webserver_uri FROM recorders;
 END //
 
-CREATE OR REPLACE PROCEDURE CMS_DeviceBrowserQueryWithCount(IN License_DeviceCount INT, IN bAll BOOLEAN)
+CREATE OR REPLACE PROCEDURE CMS_DeviceBrowserQueryWithCount(IN License_DeviceCount INT, IN bAll BOOLEAN, IN Filter TEXT)
 BEGIN
     SELECT d.pkid AS DeviceId, d.name AS Name,
            h.pkid AS HardwareId, h.name AS HardwareName, h.enabled AS HardwareEnabled,
@@ -139,7 +139,8 @@ BEGIN
     JOIN hardware h ON h.pkid = d.hardwareid
     JOIN recorders r ON r.pkid = h.recorderid
     LEFT JOIN storages s ON s.pkid = d.storageid
-    WHERE d.deactivated = 0 AND (bAll OR d.enable = 1)
+    WHERE d.deactivated = 0 AND (bAll OR JSON_CONTAINS(JSON_OBJECT('enabled', d.enable = 1, 'name', d.name,
+        'hardwareName', h.name, 'serverName', r.name), Filter))
     ORDER BY r.name, h.name, d.name
     LIMIT License_DeviceCount;
 END //

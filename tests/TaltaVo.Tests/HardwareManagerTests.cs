@@ -11,19 +11,19 @@ namespace TaltaVo.Tests
 {
     public class HardwareManagerTests
     {
-        // Two streams: S1 described with the v: prefix, S2 with the t: prefix; only S1 is configured.
+        // Three streams: S1 described with the v: prefix, S2 with the t: prefix, S3 not configured.
         public const string DeviceSettings =
             "<Device xmlns:v='urn:test:v' xmlns:t='urn:test:t'><StreamsAvailable>" +
             "<StreamAvailable Hwid='S1'><CodecVideoSourceConfiguration><v:VideoSourceConfiguration><v:SourceToken><Value>H.264</Value></v:SourceToken></v:VideoSourceConfiguration></CodecVideoSourceConfiguration>" +
-            "<CodecVideoEncoderConfiguration><Encoding><Value>25</Value></Encoding><v:Resolution><v:Height><Value>1080</Value></v:Height></v:Resolution>" +
+            "<CodecVideoEncoderConfiguration><Encoding><Value>H264</Value></Encoding><v:Resolution><v:Height><Value>1080</Value></v:Height></v:Resolution><v:RateControl><v:FrameRateLimit><Value>25</Value></v:FrameRateLimit></v:RateControl>" +
             "<v:Multicast><v:Address><v:IPv4Address><Value>239.0.0.1</Value></v:IPv4Address></v:Address></v:Multicast></CodecVideoEncoderConfiguration></StreamAvailable>" +
-            "<StreamAvailable Hwid='S2'><CodecVideoEncoderConfiguration><t:Resolution><t:Height><Value>640</Value></t:Height></t:Resolution>" +
-            "<v:RateControl><v:FrameRateLimit><Value>480</Value></v:FrameRateLimit></v:RateControl></CodecVideoEncoderConfiguration></StreamAvailable>" +
-            "</StreamsAvailable></Device>";
+            "<StreamAvailable Hwid='S2'><CodecVideoEncoderConfiguration><t:Resolution><t:Width><Value>1280</Value></t:Width><t:Height><Value>720</Value></t:Height></t:Resolution>" +
+            "<t:RateControl><t:FrameRateLimit><Value>15</Value></t:FrameRateLimit></t:RateControl><t:Multicast><t:Address><t:IPv4Address><Value>239.0.0.2</Value></t:IPv4Address></t:Address></t:Multicast></CodecVideoEncoderConfiguration></StreamAvailable>" +
+            "<StreamAvailable Hwid='S3'/></StreamsAvailable></Device>";
 
         public const string DeviceStreams =
-            "<Stream><Name>Main stream</Name><DefaultLiveStream>true</DefaultLiveStream><RecordStream>false</RecordStream><LiveStream>Always</LiveStream>" +
-            "<parameters_1><Capabilities><Hwid>S1</Hwid></Capabilities></parameters_1></Stream>";
+            "<Streams><parameters_1><Name>Main stream</Name><DefaultLiveStream>true</DefaultLiveStream><RecordStream>false</RecordStream><LiveStream>Always</LiveStream><Capabilities><Hwid>S1</Hwid></Capabilities></parameters_1>" +
+            "<parameters_2><Name>Sub stream</Name><DefaultLiveStream>false</DefaultLiveStream><RecordStream>true</RecordStream><Capabilities><Hwid>S2</Hwid></Capabilities></parameters_2></Streams>";
 
         public const string HardwareDefinition =
             "<Hardware><Streams><Streams/><Stream>" +
@@ -76,18 +76,23 @@ namespace TaltaVo.Tests
             var camera = response.DeviceModels.Single(item => item.DeviceId == cameraId);
             Assert.Equal(hardwareId, camera.HardwareId);
             Assert.Equal(string.Empty, camera.DeviceSettings);
-            Assert.Equal(new[] { "S1", "S2" }, camera.StreamsAvailable.Select(item => item.Hwid));
-            Assert.Equal(new[] { "Main stream", "Stream 2" }, camera.StreamsAvailable.Select(item => item.Name));
-            Assert.Equal(new[] { "1080", "640, 480" }, camera.StreamsAvailable.Select(item => item.Resolution));
-            Assert.Equal("239.0.0.1", camera.StreamsAvailable[0].StreamingMode);
-            var active = Assert.Single(camera.StreamsActive);
-            Assert.Equal(new object[] { "S1", "STREAM_2", "25", true, false, "Always" }, new object[] { active.Hwid, active.Codec, active.Fps, active.DefaultLiveStream, active.RecordStream, active.LiveStream });
+            Assert.Equal(new[] { "S1", "S2", "S3" }, camera.StreamsAvailable.Select(item => item.Hwid));
+            Assert.Equal(new[] { "Main stream", "Sub stream", "Stream 3" }, camera.StreamsAvailable.Select(item => item.Name));
+            Assert.Equal(new[] { "1080", "1280, 720", "" }, camera.StreamsAvailable.Select(item => item.Resolution));
+            Assert.Equal(new[] { "25", "15", null }, camera.StreamsAvailable.Select(item => item.Fps));
+            Assert.Equal(new[] { "239.0.0.1", "239.0.0.2", null }, camera.StreamsAvailable.Select(item => item.StreamingMode));
+            Assert.Equal(new[] { "S1", "S2" }, camera.StreamsActive.Select(item => item.Hwid));
+            var active = camera.StreamsActive[0];
+            Assert.Equal(new object[] { "STREAM_2", "25", true, false, "Always" }, new object[] { active.Codec, active.Fps, active.DefaultLiveStream, active.RecordStream, active.LiveStream });
+            Assert.Equal(new object[] { "Sub stream", false, true }, new object[] { camera.StreamsActive[1].Name, camera.StreamsActive[1].DefaultLiveStream, camera.StreamsActive[1].RecordStream });
             Assert.Empty(response.DeviceModels.Single(item => item.DeviceId == inputId).StreamsAvailable);
             Assert.Contains(response.DeviceModels, item => item.DeviceId == disabledId);
 
             var enabledOnly = HardwareManager.GetHardware(new HardwareListingRequest { Token = token, LicenseDeviceCount = 1000000, Filter = new FilterRequest { Value = "{\"enabled\":true}" } });
             Assert.Contains(enabledOnly.DeviceModels, item => item.DeviceId == cameraId);
             Assert.DoesNotContain(enabledOnly.DeviceModels, item => item.DeviceId == disabledId);
+            var disabledOnly = HardwareManager.GetHardware(new HardwareListingRequest { Token = token, LicenseDeviceCount = 1000000, Filter = new FilterRequest { Value = "{\"enabled\":false,\"name\":\"Device " + disabledId + "\"}" } });
+            Assert.Equal(new[] { disabledId }, disabledOnly.DeviceModels.Select(item => item.DeviceId));
 
             Assert.Single(HardwareManager.GetHardware(new HardwareListingRequest { Token = token, LicenseDeviceCount = 1 }).DeviceModels);
         }

@@ -33,7 +33,7 @@ namespace TaltaVo.Tests
         {
             var token = TestDb.StoreToken();
             var port = FreePort();
-            var serverId = TestDb.StoreServer("localhost", port.ToString());
+            var serverId = TestDb.StoreServer(uri: "HTTP://localhost:" + port + "/");
             var recorded = TestDb.NewId();
             var storage = Path.Combine(Path.GetTempPath(), "taltavo-storage-" + TestDb.NewId());
             WriteFile(Path.Combine(storage, recorded, "Stream 1", "a.rec"), 1000);
@@ -55,6 +55,9 @@ namespace TaltaVo.Tests
 
                 Assert.NotEqual(StatusCode.Success, unknown.Status);
                 Assert.Empty(unknown.ServerModel.DeviceStatistics);
+
+                var withoutPort = HardwareManager.GetStorageStatistics(new StorageStatisticsRequest { Token = token, ServerId = TestDb.StoreServer(uri: "http://localhost/statistics") });
+                Assert.Equal("127.0.0.1", withoutPort.ServerModel.IpAddress);
             }
         }
     }

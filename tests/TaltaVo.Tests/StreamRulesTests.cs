@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using TaltaVo.Models;
 using TaltaVo.Services.Managers;
 using Xunit;
@@ -17,7 +19,7 @@ namespace TaltaVo.Tests
 
         private static string Configured(params string[] hwids)
         {
-            return "<Stream><Name>Configured</Name>" + string.Concat(hwids.Select((hwid, i) => "<parameters_" + i + "><Capabilities><Hwid>" + hwid + "</Hwid></Capabilities></parameters_" + i + ">")) + "</Stream>";
+            return "<Streams>" + string.Concat(hwids.Select((hwid, i) => "<parameters_" + i + "><Name>Configured</Name><Capabilities><Hwid>" + hwid + "</Hwid></Capabilities></parameters_" + i + ">")) + "</Streams>";
         }
 
         private static DeviceModel AddStreams(string settings, string streams, string driverName = "Generic")
@@ -53,7 +55,7 @@ namespace TaltaVo.Tests
         [Fact]
         public void AddStreamModels_NamesLaterCodeclessHinstStreamsByTheirName()
         {
-            var device = AddStreams(Available(null, null), "<Root><Name>Second</Name><parameters_1><Capabilities><Hwid>S2</Hwid></Capabilities></parameters_1></Root>", "hinst 2");
+            var device = AddStreams(Available(null, null), "<Root><parameters_1><Name>Second</Name><Capabilities><Hwid>S2</Hwid></Capabilities></parameters_1></Root>", "hinst 2");
 
             Assert.Equal("SECOND", Assert.Single(device.StreamsActive).Codec);
         }
@@ -84,13 +86,36 @@ namespace TaltaVo.Tests
         [InlineData("#:H2", "H2")]
         [InlineData("!:2", "H2")]
         [InlineData("*:Stream-1", "H2")]
+        [InlineData("*:Stream-1,Stream-2", "")]
+        [InlineData("!:Stream,1", "H1,H2")]
         [InlineData("Stream-1", "H1,H2")]
         [InlineData("?:Stream-1", "")]
         public void FrameRateSelector_PicksTheStreamsItNames(string selector, string expected)
         {
             var hardware = Settings("<FrameRate id='fps'><Listitem value=\"for 'Stream-1'\"><Listitem value='" + selector + "'><Min>1</Min><Max>30</Max></Listitem></Listitem></FrameRate>");
 
-            Assert.Equal(expected, string.Join(",", hardware.Streams.Where(item => item.FpsList.Any()).Select(item => item.Hwid)));
+            Assert.Equal(expected, string.Join(",", hardware.Streams.SelectMany(item => item.FpsList.Select(setting => item.Hwid))));
+        }
+
+        [Fact]
+        public void FrameRate_ReadsDottedDecimalsForAStreamWithoutIndexBesideOthers()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var hardware = new HardwareModel { Id = "hw" };
+                HardwareStreamManager.AddHardwareSettings(hardware, "<Hardware><Streams><Streams/><Stream><Stream><Name>Stream-0</Name></Stream><Stream><Name>Stream-1</Name><Index value='H1'/></Stream></Stream></Streams>" +
+                    "<Stream><Streams><FrameRate id='fps'><Listitem value='#:Stream-1'><Listitem><Min>0.5</Min><Max>7.5</Max></Listitem></Listitem></FrameRate></Streams></Stream></Hardware>");
+
+                Assert.Equal(new[] { null, "H1" }, hardware.Streams.Select(item => item.Hwid));
+                var fps = Assert.Single(hardware.Streams[1].FpsList);
+                Assert.Equal(new[] { 0.5, 7.5 }, new[] { fps.MinValue, fps.MaxValue });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

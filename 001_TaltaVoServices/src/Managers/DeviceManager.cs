@@ -62,7 +62,6 @@ namespace TaltaVo.Services.Managers
 
                 string nodeXTokenConfiguration = "VideoSourceConfiguration/v:VideoSourceConfiguration/v:SourceToken";
                 string nodeSTTokenConfiguration = "VideoSourceConfiguration/t:VideoSourceConfiguration/t:SourceToken";
-                string nodeencoding = "VideoEncoderConfiguration/Encoding";
                 string nodeWidth = "VideoEncoderConfiguration/v:Resolution/v:Width";
                 string nodeHeight = "VideoEncoderConfiguration/v:Resolution/v:Height";
                 string nodewt = "VideoEncoderConfiguration/t:Resolution/t:Width";
@@ -92,18 +91,13 @@ namespace TaltaVo.Services.Managers
                     // its own text.
                     var streamCodec = streamType?["Value"]?.InnerText;
 
-                    streamType = scope.SelectSingleNode("Codec" + nodeencoding);
+                    streamType = scope.SelectSingleNode("Codec" + nodefps, ns) ?? scope.SelectSingleNode("Codec" + nodefpst, ns);
                     var streamFps = streamType?["Value"]?.InnerText;
 
                     streamType = scope.SelectSingleNode("Codec" + nodeHeight, ns);
                     if (streamType == null)
                     {
                         streamType = scope.SelectSingleNode("Codec" + nodeWidth, ns);
-                    }
-
-                    if (streamType == null)
-                    {
-                        streamType = scope.SelectSingleNode("Codec" + nodewt, ns);
                     }
 
                     //To get stream resolution
@@ -125,10 +119,10 @@ namespace TaltaVo.Services.Managers
                     }
                     else
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeht, ns);
+                        streamType = scope.SelectSingleNode("Codec" + nodewt, ns);
                         var encWidth = streamType?["Value"]?.InnerText;
 
-                        streamType = scope.SelectSingleNode("Codec" + nodefps, ns);
+                        streamType = scope.SelectSingleNode("Codec" + nodeht, ns);
                         var encHeight = streamType?["Value"]?.InnerText;
                         // The two parts are joined only when both are present, e.g. "1920" and
                         // "1080" become "1920, 1080"; otherwise the resolution stays empty.
@@ -139,14 +133,10 @@ namespace TaltaVo.Services.Managers
                         resolutionValue = streamResolution;
                     }
 
-                    streamType = scope.SelectSingleNode("Codec" + nodefpst, ns);
+                    streamType = scope.SelectSingleNode("Codec" + nodeSM, ns);
                     if (streamType == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeSM, ns);
-                        if (streamType == null)
-                        {
-                            streamType = scope.SelectSingleNode("Codec" + nodeSMT, ns);
-                        }
+                        streamType = scope.SelectSingleNode("Codec" + nodeSMT, ns);
                     }
 
                     var streamMode = streamType?["Value"]?.InnerText;
@@ -160,7 +150,7 @@ namespace TaltaVo.Services.Managers
                     // duplicate matches keep the "Stream N" name.
                     if (xmlnodeset != null && xmlnodeset.Count == 1 && xmlnodeset[0].ParentNode != null)
                     {
-                        parentNode = xmlnodeset[0].ParentNode;
+                        parentNode = xmlnodeset[0];
                         streamName = parentNode["Name"]?.InnerText;
                     }
 

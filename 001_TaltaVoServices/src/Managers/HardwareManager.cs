@@ -234,6 +234,7 @@ namespace TaltaVo.Services.Managers
                         
                         var dict = new DynamicParameters();
                         dict.Add("@License_DeviceCount", request.LicenseDeviceCount);
+                        dict.Add("@Filter", request.Filter?.Value);
                         
                         // @bAll is true unless the filter value contains "{", so any non-empty
                         // filter without a brace still lists every device.
@@ -402,9 +403,10 @@ namespace TaltaVo.Services.Managers
                     exp = "https://";
                 }
 
-                string[] urlParts = serverModel.WebserviceUrl.Split(new string[] { exp, ":", "/" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] urlParts = serverModel.WebserviceUrl.ToLower().Split(new string[] { exp, ":", "/" }, StringSplitOptions.RemoveEmptyEntries);
                 string sServer = urlParts[0];
-                int sPort = int.Parse(urlParts[1]);
+                int sPort;
+                int.TryParse(urlParts.ElementAtOrDefault(1), out sPort);
 
                 IPAddress[] ipaddresses = Dns.GetHostAddresses(sServer);
                 // Dns.GetHostAddresses throws for a name that cannot be resolved, so a failed

@@ -3,6 +3,7 @@ using TaltaVo.Models.Enum;
 using log4net;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -124,9 +125,9 @@ namespace TaltaVo.Services.Managers
                 if (streamsNode == null)
                     return streamList;
                    
-                // The lookup below runs relative to the parent, so every matched inner Streams
-                // node reads the same Stream/Stream list.
-                var allStreamsNode = streamsNode.SelectNodes("Streams");
+                // The lookup below runs relative to the parent, so only the first inner Streams
+                // node is taken; each would read the same Stream/Stream list.
+                var allStreamsNode = streamsNode.SelectNodes("Streams[1]");
                 if (allStreamsNode == null)
                     return streamList;
 
@@ -144,21 +145,18 @@ namespace TaltaVo.Services.Managers
                     {
                         var hwid = streamNode["Name"]?.InnerText;
                         var diplayName = streamNode["DisplayName"]?.InnerText;
-                        // A stream with an Index element but no "value" attribute throws here. The
-                        // catch then returns only the streams collected before it.
-                        var index = streamNode["Index"]?.Attributes["value"].InnerText;
+                        var index = streamNode["Index"]?.Attributes["value"]?.InnerText;
 
                         if (string.IsNullOrEmpty(hwid))
                             continue;
 
                         // The numeric index is the text after the first '-' in Name, so "Stream-2"
-                        // gives 2 and a name without '-' gives 0. A non-numeric suffix makes
-                        // int.Parse throw, and the list stops at the streams read so far.
+                        // gives 2 and a name without '-' or with a non-numeric suffix gives 0.
                         int streamIndex = 0;
                         var streamIndexSplit = hwid.Split('-');
                         if (streamIndexSplit.Length > 1)
                         {
-                            streamIndex = int.Parse(streamIndexSplit[1]);
+                            int.TryParse(streamIndexSplit[1], out streamIndex);
                         }
 
                         streamList.Add(new StreamDefinition
@@ -200,10 +198,10 @@ namespace TaltaVo.Services.Managers
                 foreach (XmlNode listNode in listNodes)
                 {
                     // The stream name is the text between the first two single quotes of the
-                    // "value" attribute, so "x 'Stream-1'" gives "Stream-1". A value without a
-                    // quote throws, which ends all frame rate processing through the catch below.
+                    // "value" attribute, so "x 'Stream-1'" gives "Stream-1"; a value without a quote
+                    // gives no name.
                     var streamName = listNode.Attributes.Cast<XmlAttribute>()
-                        .FirstOrDefault(a => a.Name.Equals("value", StringComparison.InvariantCultureIgnoreCase))?.InnerText?.Split('\'')[1];
+                        .FirstOrDefault(a => a.Name.Equals("value", StringComparison.InvariantCultureIgnoreCase))?.InnerText?.Split('\'').ElementAtOrDefault(1);
                     var hwid = listNode.Attributes?["value"]?.InnerText;
                     var unit = listNode.Attributes?["unit"]?.InnerText ?? "";
 
@@ -270,14 +268,14 @@ namespace TaltaVo.Services.Managers
                             }
 
 
-                            // A missing Min or Max becomes 0. double.Parse uses the current
-                            // culture, so the decimal separator depends on the machine.
+                            // A missing Min or Max becomes 0. The XML's decimals use a dot,
+                            // whatever the machine's culture.
                             setting = new SettingDefinition
                             {
                                 Id = id,
                                 StreamName = streamName,
-                                MinValue = !string.IsNullOrEmpty(minValue) ? double.Parse(minValue) : 0,
-                                MaxValue = !string.IsNullOrEmpty(maxValue) ? double.Parse(maxValue) : 0,
+                                MinValue = !string.IsNullOrEmpty(minValue) ? double.Parse(minValue, CultureInfo.InvariantCulture) : 0,
+                                MaxValue = !string.IsNullOrEmpty(maxValue) ? double.Parse(maxValue, CultureInfo.InvariantCulture) : 0,
                                 DefaultValue = defaultValue,
                                 SettingType = SettingType.FrameRate,
                                 SupportedStreams = supportedStreams.Select(s => s.Hwid).ToList()
@@ -461,15 +459,15 @@ namespace TaltaVo.Services.Managers
 
         /// <summary>
         /// The same SettingDefinition instance is added to every matched stream, so a later change
-        /// to it shows on all of them. Streams are matched by Hwid, and a null Hwid in streamList
-        /// throws here. Setting types outside the four listed are ignored.
+        /// to it shows on all of them. Streams are matched by Hwid. Setting types outside the four
+        /// listed are ignored.
         /// </summary>
         private static void AddStreamSettingList(List<StreamDefinition> streamList, List<StreamDefinition> stringDefinitionsList, SettingDefinition settingDefinition)
         {
             var outputlist = stringDefinitionsList ?? streamList;
             foreach (var item in outputlist)
             {
-                var stream = streamList.FirstOrDefault(s => s.Hwid.Equals(item.Hwid));
+                var stream = streamList.FirstOrDefault(s => string.Equals(s.Hwid, item.Hwid));
                 if (stream == null)
                 {
                     Logger.InfoFormat("Unknow Stream Name {0}", item.Name);
@@ -511,17 +509,16 @@ namespace TaltaVo.Services.Managers
                 return streamList;
 
             // The checks run in order and the earlier marker wins. A marker containing "!" adds
-            // streams whose Hwid or Name contains the token. A marker ending in "*" adds streams
-            // whose Name differs from the token. A marker ending in "#" adds streams matching the
+            // streams whose Hwid or Name contains the token. A marker ending in "*" keeps the streams
+            // whose Name is none of the tokens. A marker ending in "#" adds streams matching the
             // token exactly by Hwid or Name.
             var isDontClude = selectedStreamList[0].Contains("!");
             bool isStartWith = !isDontClude && selectedStreamList[0].EndsWith("*");
             bool isEndWith = !isStartWith && selectedStreamList[0].EndsWith("#");
 
             // With any other marker, the result is empty. A stream that matches several tokens is
-            // added once per token, so "#:S-1,S-1x" can return the same stream only if it equals
-            // both, while "!:S,1" returns "S-1" twice.
-            var outputStream = new List<StreamDefinition>();
+            // returned once.
+            var outputStream = isStartWith ? streamList.ToList() : new List<StreamDefinition>();
 
             for (int i = 1; i < selectedStreamList.Count; i++)
             {
@@ -530,18 +527,18 @@ namespace TaltaVo.Services.Managers
                 if (isDontClude)
                 {
                     hwid = hwid.Replace("!", "");
-                    outputStream.AddRange(streamList.Where(s => s.Hwid.Contains(hwid) || s.Name.Contains(hwid)));
+                    outputStream.AddRange(streamList.Where(s => (s.Hwid ?? "").Contains(hwid) || s.Name.Contains(hwid)));
                 }
                 else if (isEndWith)
                 {
-                    outputStream.AddRange(streamList.Where(s => (s.Hwid.Equals(hwid) || s.Name.Equals(hwid))));
+                    outputStream.AddRange(streamList.Where(s => (hwid.Equals(s.Hwid) || s.Name.Equals(hwid))));
                 }
                 else if (isStartWith)
                 {
-                    outputStream.AddRange(streamList.Where(s => !s.Name.Equals(hwid)));
+                    outputStream.RemoveAll(s => s.Name.Equals(hwid));
                 }                
             }
-            return outputStream;
+            return outputStream.Distinct().ToList();
         }
     }
 }
