@@ -1,5 +1,5 @@
 -- The common database for MariaDB: tables, the service's user and the stored procedures.
--- Load with: mysql < 001_TaltaVoServices/sql/common.sql
+-- Load with: mysql < TaltaVo.Services/sql/common.sql
 CREATE DATABASE IF NOT EXISTS taltavo_common CHARACTER SET utf8mb4;
 
 CREATE USER IF NOT EXISTS 'taltavo'@'localhost' IDENTIFIED BY 'taltavo';
