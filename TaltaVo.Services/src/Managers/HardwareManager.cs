@@ -38,7 +38,7 @@ namespace TaltaVo.Services.Managers
 
                 // The list always comes from the database with devices excluded, as readDevices is
                 // false.
-                response.ServerModels = GetHardareIds(request.Token, false);
+                response.ServerModels = GetServers(request.Token, false);
                 response.Status = Enum.StatusCode.Success;
 
                 Logger.Info("Get Server Statistics complete");
@@ -69,7 +69,7 @@ namespace TaltaVo.Services.Managers
                 // The registered server's web service URL replaces the one supplied in the
                 // request, so callers cannot point the statistics call at an arbitrary address
                 // when the server is known.
-                var registeredServer = GetHardareIds(request.Token, false).FirstOrDefault(item => string.Equals(item.Id, request.ServerId, StringComparison.InvariantCultureIgnoreCase));
+                var registeredServer = GetServers(request.Token, false).FirstOrDefault(item => string.Equals(item.Id, request.ServerId, StringComparison.InvariantCultureIgnoreCase));
                 if (registeredServer != null)
                 {
                     serverModel.WebserviceUrl = registeredServer.WebserviceUrl;
@@ -84,7 +84,7 @@ namespace TaltaVo.Services.Managers
                     // although the server model is still returned.
                     if (request.DeviceIds.Any())
                     {
-                        var deviceStatistics = VideoStatisticProvider.GetVideoStatics(request.DeviceIds, request.Token, serverModel.WebserviceUrl, serverModel.Name, serverModel.Id);
+                        var deviceStatistics = VideoStatisticProvider.GetVideoStatistics(request.DeviceIds, request.Token, serverModel.WebserviceUrl, serverModel.Name, serverModel.Id);
 
                         serverModel.DeviceStatistics = deviceStatistics;
 
@@ -221,7 +221,7 @@ namespace TaltaVo.Services.Managers
             {
                 Logger.Info("Get Hardware listings");
 
-                var servers = GetHardareIds(request.Token, false); 
+                var servers = GetServers(request.Token, false); 
 
                 var sql = "CMS_DeviceBrowserQueryWithCount";
                 
@@ -232,9 +232,9 @@ namespace TaltaVo.Services.Managers
                     {
                         Logger.Info("Building input parameters");
                         
-                        var dict = new DynamicParameters();
-                        dict.Add("@License_DeviceCount", request.LicenseDeviceCount);
-                        dict.Add("@Filter", request.Filter?.Value);
+                        var parameters = new DynamicParameters();
+                        parameters.Add("@License_DeviceCount", request.LicenseDeviceCount);
+                        parameters.Add("@Filter", request.Filter?.Value);
                         
                         // @bAll is true unless the filter value contains "{", so any non-empty
                         // filter without a brace still lists every device.
@@ -244,21 +244,21 @@ namespace TaltaVo.Services.Managers
                         {
                             if (request.Filter.Value.Contains("{")) //its a JSON object of sorts
                             {
-                                dict.Add("@bAll", false, DbType.Boolean);
+                                parameters.Add("@bAll", false, DbType.Boolean);
                                 bAll = false;
                             }
                         }
 
                         if (bAll)
                         {
-                            dict.Add("@bAll", true, DbType.Boolean);
+                            parameters.Add("@bAll", true, DbType.Boolean);
                         }
                         
                         // The stored procedure may run long, so the command timeout is raised to
                         // 600 seconds.
-                        using (var Q = con.QueryMultiple(sql, dict, commandTimeout: 600))
+                        using (var reader = con.QueryMultiple(sql, parameters, commandTimeout: 600))
                         {
-                            var devices = Q.Read<DeviceModel>(true).ToList();
+                            var devices = reader.Read<DeviceModel>(true).ToList();
 
                             // Only network-input devices get stream models; their raw settings and
                             // stream text are cleared afterwards, presumably because
@@ -307,7 +307,7 @@ namespace TaltaVo.Services.Managers
             return response;
         }
 
-        private static List<ServerModel> GetHardareIds(string token, bool readDevices)
+        private static List<ServerModel> GetServers(string token, bool readDevices)
         {
             List<ServerModel> serverResponse = new List<ServerModel>();
 
@@ -322,19 +322,19 @@ namespace TaltaVo.Services.Managers
                     {
                         Logger.Info("Building input parameters");
 
-                        var dict = new DynamicParameters();
-                        dict.Add("@IncludeDevices", readDevices);
+                        var parameters = new DynamicParameters();
+                        parameters.Add("@IncludeDevices", readDevices);
 
-                        using (var Q = con.QueryMultiple(sql, dict, commandTimeout: 600))
+                        using (var reader = con.QueryMultiple(sql, parameters, commandTimeout: 600))
                         {
-                            serverResponse = Q.Read<ServerModel>(true).ToList();
+                            serverResponse = reader.Read<ServerModel>(true).ToList();
 
                             // The stored procedure returns two result sets in this order: servers
                             // first, then recording service endpoints; reading them out of order
                             // would map the wrong columns.
-                            var url = Q.Read<RecordingService>(true).ToList();
+                            var recordingServices = reader.Read<RecordingService>(true).ToList();
 
-                            foreach (var service in url)
+                            foreach (var service in recordingServices)
                             {
                                 // Endpoints are matched to servers by id ignoring case; an
                                 // endpoint with no matching server is ignored, and a server with
@@ -354,7 +354,7 @@ namespace TaltaVo.Services.Managers
 
                             // The result is not used here; the call is kept for whatever
                             // StorageManager does with the server list it is given.
-                            var serverStorages = StorageManager.GetServerStorageDetails(serverResponse);
+                            StorageManager.GetServerStorageDetails(serverResponse);
 
                             Logger.InfoFormat("Get Hardware listings response {0}", serverResponse.Count);
 
@@ -392,23 +392,23 @@ namespace TaltaVo.Services.Managers
 
             try
             {
-                var exp = string.Empty;
+                var scheme = string.Empty;
 
                 if (serverModel.WebserviceUrl.ToLower().StartsWith("http://"))
                 {
-                    exp = "http://";
+                    scheme = "http://";
                 }
                 else
                 {
-                    exp = "https://";
+                    scheme = "https://";
                 }
 
-                string[] urlParts = serverModel.WebserviceUrl.ToLower().Split(new string[] { exp, ":", "/" }, StringSplitOptions.RemoveEmptyEntries);
-                string sServer = urlParts[0];
-                int sPort;
-                int.TryParse(urlParts.ElementAtOrDefault(1), out sPort);
+                string[] urlParts = serverModel.WebserviceUrl.ToLower().Split(new string[] { scheme, ":", "/" }, StringSplitOptions.RemoveEmptyEntries);
+                string host = urlParts[0];
+                int port;
+                int.TryParse(urlParts.ElementAtOrDefault(1), out port);
 
-                IPAddress[] ipaddresses = Dns.GetHostAddresses(sServer);
+                IPAddress[] ipaddresses = Dns.GetHostAddresses(host);
                 // Dns.GetHostAddresses throws for a name that cannot be resolved, so a failed
                 // lookup reaches the catch and returns false rather than propagating.
                 var ipaddress = ipaddresses[0];
@@ -416,7 +416,7 @@ namespace TaltaVo.Services.Managers
                 // An IPv4 address is preferred; when the host resolves only to IPv6 the host name
                 // itself is stored instead of an address.
                 ipaddress = ipaddresses.FirstOrDefault(item => item.AddressFamily == AddressFamily.InterNetwork); //force to ipv4
-                serverModel.IpAddress = ipaddress != null ? ipaddress.ToString() : sServer;
+                serverModel.IpAddress = ipaddress != null ? ipaddress.ToString() : host;
 
                 isSuccess = true;
             }

@@ -23,7 +23,7 @@ namespace TaltaVo.Services.Providers
         /// Asks the recording server at webserviceUrl for the devices' statistics and stamps each
         /// result with the server it came from.
         /// </summary>
-        public static List<DeviceStatistics> GetVideoStatics(List<string> deviceIds, string token, string webserviceUrl, string serverName, string serverId)
+        public static List<DeviceStatistics> GetVideoStatistics(List<string> deviceIds, string token, string webserviceUrl, string serverName, string serverId)
         {
             var binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
 
