@@ -60,53 +60,53 @@ namespace TaltaVo.Services.Managers
                     return;
                 }
 
-                string nodeXTokenConfiguration = "VideoSourceConfiguration/v:VideoSourceConfiguration/v:SourceToken";
-                string nodeSTTokenConfiguration = "VideoSourceConfiguration/t:VideoSourceConfiguration/t:SourceToken";
+                string nodeCodec = "VideoSourceConfiguration/v:VideoSourceConfiguration/v:SourceToken";
+                string nodeCodecT = "VideoSourceConfiguration/t:VideoSourceConfiguration/t:SourceToken";
                 string nodeWidth = "VideoEncoderConfiguration/v:Resolution/v:Width";
                 string nodeHeight = "VideoEncoderConfiguration/v:Resolution/v:Height";
-                string nodewt = "VideoEncoderConfiguration/t:Resolution/t:Width";
-                string nodeht = "VideoEncoderConfiguration/t:Resolution/t:Height";
-                string nodefps = "VideoEncoderConfiguration/v:RateControl/v:FrameRateLimit";
-                string nodefpst = "VideoEncoderConfiguration/t:RateControl/t:FrameRateLimit";
-                string nodeSM = "VideoEncoderConfiguration/v:Multicast/v:Address/v:IPv4Address";
-                string nodeSMT = "VideoEncoderConfiguration/t:Multicast/t:Address/t:IPv4Address";
+                string nodeWidthT = "VideoEncoderConfiguration/t:Resolution/t:Width";
+                string nodeHeightT = "VideoEncoderConfiguration/t:Resolution/t:Height";
+                string nodeFps = "VideoEncoderConfiguration/v:RateControl/v:FrameRateLimit";
+                string nodeFpsT = "VideoEncoderConfiguration/t:RateControl/t:FrameRateLimit";
+                string nodeStreamingMode = "VideoEncoderConfiguration/v:Multicast/v:Address/v:IPv4Address";
+                string nodeStreamingModeT = "VideoEncoderConfiguration/t:Multicast/t:Address/t:IPv4Address";
                 // This is the 1-based position used for the default name "Stream N" and for the
                 // first-stream rule in the codec mapping.
-                int iIndex = 1;
-                foreach (XmlNode scope in availableStreamsNodes)
+                int streamIndex = 1;
+                foreach (XmlNode availableStream in availableStreamsNodes)
                 {
-                    if (scope == null)
+                    if (availableStream == null)
                     {
                         continue;
                     }
 
-                    var hwid = scope.Attributes?["Hwid"]?.InnerText;
+                    var hwid = availableStream.Attributes?["Hwid"]?.InnerText;
 
-                    var streamType = scope.SelectSingleNode("Codec" + nodeXTokenConfiguration, ns);
-                    if (streamType == null)
+                    var valueNode = availableStream.SelectSingleNode("Codec" + nodeCodec, ns);
+                    if (valueNode == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeSTTokenConfiguration, ns);
+                        valueNode = availableStream.SelectSingleNode("Codec" + nodeCodecT, ns);
                     }
                     // Each looked-up node carries its data in a child element named Value, not in
                     // its own text.
-                    var streamCodec = streamType?["Value"]?.InnerText;
+                    var streamCodec = valueNode?["Value"]?.InnerText;
 
-                    streamType = scope.SelectSingleNode("Codec" + nodefps, ns) ?? scope.SelectSingleNode("Codec" + nodefpst, ns);
-                    var streamFps = streamType?["Value"]?.InnerText;
+                    valueNode = availableStream.SelectSingleNode("Codec" + nodeFps, ns) ?? availableStream.SelectSingleNode("Codec" + nodeFpsT, ns);
+                    var streamFps = valueNode?["Value"]?.InnerText;
 
-                    streamType = scope.SelectSingleNode("Codec" + nodeHeight, ns);
-                    if (streamType == null)
+                    valueNode = availableStream.SelectSingleNode("Codec" + nodeHeight, ns);
+                    if (valueNode == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeWidth, ns);
+                        valueNode = availableStream.SelectSingleNode("Codec" + nodeWidth, ns);
                     }
 
                     //To get stream resolution
                     string streamResolution = string.Empty;
                     string resolutionValue;
 
-                    if (streamType != null)
+                    if (valueNode != null)
                     {
-                        streamResolution = streamType["Value"]?.InnerText;
+                        streamResolution = valueNode["Value"]?.InnerText;
 
                         resolutionValue = streamResolution;
                         // A null DriverName throws here, and the catch below ends processing of
@@ -114,16 +114,16 @@ namespace TaltaVo.Services.Managers
                         if (deviceModel.DriverName.ToLower().Contains("bsc"))
                         {
                             // Bosch types of stream is 0xe,0xa..,etc - lets convert them to values
-                            resolutionValue = BoschTagValueMapper.GetStreamTypeValueByTag(streamType["Value"]?.InnerText, deviceModel.DriverName);
+                            resolutionValue = BoschTagValueMapper.GetStreamTypeValueByTag(valueNode["Value"]?.InnerText, deviceModel.DriverName);
                         }
                     }
                     else
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodewt, ns);
-                        var encWidth = streamType?["Value"]?.InnerText;
+                        valueNode = availableStream.SelectSingleNode("Codec" + nodeWidthT, ns);
+                        var encWidth = valueNode?["Value"]?.InnerText;
 
-                        streamType = scope.SelectSingleNode("Codec" + nodeht, ns);
-                        var encHeight = streamType?["Value"]?.InnerText;
+                        valueNode = availableStream.SelectSingleNode("Codec" + nodeHeightT, ns);
+                        var encHeight = valueNode?["Value"]?.InnerText;
                         // The two parts are joined only when both are present, e.g. "1920" and
                         // "1080" become "1920, 1080"; otherwise the resolution stays empty.
                         if (!string.IsNullOrEmpty(encWidth) && !string.IsNullOrEmpty(encHeight))
@@ -133,25 +133,25 @@ namespace TaltaVo.Services.Managers
                         resolutionValue = streamResolution;
                     }
 
-                    streamType = scope.SelectSingleNode("Codec" + nodeSM, ns);
-                    if (streamType == null)
+                    valueNode = availableStream.SelectSingleNode("Codec" + nodeStreamingMode, ns);
+                    if (valueNode == null)
                     {
-                        streamType = scope.SelectSingleNode("Codec" + nodeSMT, ns);
+                        valueNode = availableStream.SelectSingleNode("Codec" + nodeStreamingModeT, ns);
                     }
 
-                    var streamMode = streamType?["Value"]?.InnerText;
+                    var streamMode = valueNode?["Value"]?.InnerText;
                     // The query matches only direct children of the root whose element name starts
                     // with "parameters_" and whose Capabilities/Hwid equals this stream's Hwid.
-                    var xmlnodeset = xmlDataDoc.DocumentElement.SelectNodes(@"*[starts-with(name(),'parameters_') and Capabilities/Hwid=""" + hwid + @"""]");
+                    var parameterNodes = xmlDataDoc.DocumentElement.SelectNodes(@"*[starts-with(name(),'parameters_') and Capabilities/Hwid=""" + hwid + @"""]");
 
-                    var streamName = string.Format(@"Stream {0}", iIndex);
-                    XmlNode parentNode = null;
+                    var streamName = string.Format(@"Stream {0}", streamIndex);
+                    XmlNode parametersNode = null;
                     // The stored name is used only when exactly one entry matches; no match or
                     // duplicate matches keep the "Stream N" name.
-                    if (xmlnodeset != null && xmlnodeset.Count == 1 && xmlnodeset[0].ParentNode != null)
+                    if (parameterNodes != null && parameterNodes.Count == 1 && parameterNodes[0].ParentNode != null)
                     {
-                        parentNode = xmlnodeset[0];
-                        streamName = parentNode["Name"]?.InnerText;
+                        parametersNode = parameterNodes[0];
+                        streamName = parametersNode["Name"]?.InnerText;
                     }
 
                     var curStream = new DeviceStreamModel()
@@ -171,9 +171,9 @@ namespace TaltaVo.Services.Managers
 
                     // A stream becomes active only under the same single-match rule, so unmatched
                     // or duplicated Hwids never appear in StreamsActive.
-                    if (xmlnodeset != null && xmlnodeset.Count == 1)
+                    if (parameterNodes != null && parameterNodes.Count == 1)
                     {
-                        if (parentNode == null)
+                        if (parametersNode == null)
                         {
                             continue;
                         }
@@ -193,21 +193,21 @@ namespace TaltaVo.Services.Managers
                         // a driver containing "hinst", the first stream (index 1) gets stream_2
                         // and later ones their name. Otherwise the empty codec is kept.
                         curStream.Codec = !string.IsNullOrEmpty(streamCodec)
-                            ? streamCodec.Equals("H.264") || streamCodec.Equals("h264") ? "stream_2" : streamCodec.Equals("JPEG") ? "stream_1" : streamCodec.Equals("H.265") ? "stream_3" :  streamCodec : deviceModel.DriverName.Contains("hinst") ? iIndex < 2  ? "stream_2" : curStream.Name : streamCodec;
+                            ? streamCodec.Equals("H.264") || streamCodec.Equals("h264") ? "stream_2" : streamCodec.Equals("JPEG") ? "stream_1" : streamCodec.Equals("H.265") ? "stream_3" :  streamCodec : deviceModel.DriverName.Contains("hinst") ? streamIndex < 2  ? "stream_2" : curStream.Name : streamCodec;
                         // Tags are stored upper-case, so stream_2 is saved as STREAM_2.
                         curStream.Codec = curStream.Codec?.ToUpper();
                         // A missing element gives a null string, which Convert.ToBoolean turns
                         // into false. Text other than true or false throws FormatException and
                         // stops the loop through the catch.
-                        curStream.DefaultLiveStream = Convert.ToBoolean(parentNode["DefaultLiveStream"]?.InnerText);
-                        curStream.RecordStream = Convert.ToBoolean(parentNode["RecordStream"]?.InnerText);
-                        curStream.LiveStream = parentNode["LiveStream"]?.InnerText;
+                        curStream.DefaultLiveStream = Convert.ToBoolean(parametersNode["DefaultLiveStream"]?.InnerText);
+                        curStream.RecordStream = Convert.ToBoolean(parametersNode["RecordStream"]?.InnerText);
+                        curStream.LiveStream = parametersNode["LiveStream"]?.InnerText;
                         deviceModel.StreamsActive.Add(curStream);
                     }
 
                     // The index advances only for streams that reach this line, which keeps
                     // "Stream N" numbering in node order.
-                    iIndex++;
+                    streamIndex++;
                 }
             }
             catch (Exception ex)
