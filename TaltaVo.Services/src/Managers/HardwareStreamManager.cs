@@ -75,13 +75,11 @@ namespace TaltaVo.Services.Managers
                 // hardware.Streams is not assigned.
                 var settingNode = streamSettingNode.SelectSingleNode("FrameRate");
 
-                string id = settingNode?.Attributes?["id"].InnerText;
-                hardware.FpsRefId = id;
+                hardware.FpsRefId = settingNode?.Attributes?["id"].InnerText;
                 GetStreamFrameRateSettings(settingNode, allStreams);
 
                 settingNode = streamSettingNode.SelectSingleNode("EncodingType");
-                id = settingNode?.Attributes?["id"].InnerText;
-                hardware.CodecRefId = id;
+                hardware.CodecRefId = settingNode?.Attributes?["id"].InnerText;
                 GetStreamSettingByType(settingNode, allStreams, SettingType.CodecType);
 
                 // The plural ResolutionTypes node is preferred over the singular one. When neither
@@ -90,8 +88,7 @@ namespace TaltaVo.Services.Managers
                 settingNode = streamSettingNode.SelectSingleNode("ResolutionTypes") ?? streamSettingNode.SelectSingleNode("ResolutionType");
                 if (settingNode != null)
                 {
-                    id = settingNode.Attributes?["id"].InnerText;
-                    hardware.ResolutionRefId = id;
+                    hardware.ResolutionRefId = settingNode.Attributes?["id"].InnerText;
                     GetStreamSettingByType(settingNode, allStreams, SettingType.ResolutionType);
                 }
                 else
@@ -100,8 +97,7 @@ namespace TaltaVo.Services.Managers
                 }
 
                 settingNode = streamSettingNode.SelectSingleNode("StreamingMode");
-                id = settingNode?.Attributes?["id"].InnerText;
-                hardware.StreamingModeRefId = id;
+                hardware.StreamingModeRefId = settingNode?.Attributes?["id"].InnerText;
                 GetStreamSettingByType(settingNode, allStreams, SettingType.StreamingMode);
                 hardware.Streams = allStreams;
 
@@ -143,17 +139,17 @@ namespace TaltaVo.Services.Managers
 
                     foreach (XmlNode streamNode in streamNodes)
                     {
-                        var hwid = streamNode["Name"]?.InnerText;
-                        var diplayName = streamNode["DisplayName"]?.InnerText;
-                        var index = streamNode["Index"]?.Attributes["value"]?.InnerText;
+                        var name = streamNode["Name"]?.InnerText;
+                        var displayName = streamNode["DisplayName"]?.InnerText;
+                        var hwid = streamNode["Index"]?.Attributes["value"]?.InnerText;
 
-                        if (string.IsNullOrEmpty(hwid))
+                        if (string.IsNullOrEmpty(name))
                             continue;
 
                         // The numeric index is the text after the first '-' in Name, so "Stream-2"
                         // gives 2 and a name without '-' or with a non-numeric suffix gives 0.
                         int streamIndex = 0;
-                        var streamIndexSplit = hwid.Split('-');
+                        var streamIndexSplit = name.Split('-');
                         if (streamIndexSplit.Length > 1)
                         {
                             int.TryParse(streamIndexSplit[1], out streamIndex);
@@ -161,10 +157,10 @@ namespace TaltaVo.Services.Managers
 
                         streamList.Add(new StreamDefinition
                         {
-                            Hwid = index,
+                            Hwid = hwid,
                             Index = streamIndex,
-                            Name = hwid,
-                            DisplayName = diplayName
+                            Name = name,
+                            DisplayName = displayName
                         });
                     }
                 }
@@ -393,7 +389,7 @@ namespace TaltaVo.Services.Managers
 
             string cropWindowWidthId = widthNode.Attributes?["id"].InnerText;
             hardware.CropWindowWidthRefId = cropWindowWidthId;
-            string cropWindowHeightId = heightNode != null ? heightNode.Attributes?["id"].InnerText : null;
+            string cropWindowHeightId = heightNode.Attributes?["id"].InnerText;
             hardware.CropWindowHeightRefId = cropWindowHeightId;
 
 
@@ -410,7 +406,7 @@ namespace TaltaVo.Services.Managers
 
             // Sizes are joined as width x height. Min width 64 and min height 48 give "64x48". A
             // missing value leaves an empty side, as in "64x".
-            var windowOutHeight = defaultwidthValue + "x" + defaultheightValue;
+            var defaultSize = defaultwidthValue + "x" + defaultheightValue;
 
             var minsetting = minwidthValue + "x" + minheightValue;
             var maxsetting = maxwidthValue + "x" + maxheightValue;
@@ -418,7 +414,7 @@ namespace TaltaVo.Services.Managers
             var setting = new SettingDefinition
             {
                 Id = id,
-                DefaultValue = windowOutHeight,
+                DefaultValue = defaultSize,
                 Name = minsetting,
                 Tag = minsetting,
                 DisplayName = minsetting,
@@ -431,7 +427,7 @@ namespace TaltaVo.Services.Managers
             setting = new SettingDefinition
             {
                 Id = id,
-                DefaultValue = windowOutHeight,
+                DefaultValue = defaultSize,
                 Name = maxsetting,
                 Tag = maxsetting,
                 DisplayName = maxsetting,
@@ -444,7 +440,7 @@ namespace TaltaVo.Services.Managers
             setting = new SettingDefinition
             {
                 Id = id,
-                DefaultValue = windowOutHeight,
+                DefaultValue = defaultSize,
                 Name = "Custom",
                 Tag = "Custom",
                 DisplayName = "Custom",
@@ -462,9 +458,9 @@ namespace TaltaVo.Services.Managers
         /// to it shows on all of them. Streams are matched by Hwid. Setting types outside the four
         /// listed are ignored.
         /// </summary>
-        private static void AddStreamSettingList(List<StreamDefinition> streamList, List<StreamDefinition> stringDefinitionsList, SettingDefinition settingDefinition)
+        private static void AddStreamSettingList(List<StreamDefinition> streamList, List<StreamDefinition> supportedStreams, SettingDefinition settingDefinition)
         {
-            var outputlist = stringDefinitionsList ?? streamList;
+            var outputlist = supportedStreams ?? streamList;
             foreach (var item in outputlist)
             {
                 var stream = streamList.FirstOrDefault(s => string.Equals(s.Hwid, item.Hwid));
@@ -512,28 +508,28 @@ namespace TaltaVo.Services.Managers
             // streams whose Hwid or Name contains the token. A marker ending in "*" keeps the streams
             // whose Name is none of the tokens. A marker ending in "#" adds streams matching the
             // token exactly by Hwid or Name.
-            var isDontClude = selectedStreamList[0].Contains("!");
-            bool isStartWith = !isDontClude && selectedStreamList[0].EndsWith("*");
-            bool isEndWith = !isStartWith && selectedStreamList[0].EndsWith("#");
+            var isContains = selectedStreamList[0].Contains("!");
+            bool isAllExcept = !isContains && selectedStreamList[0].EndsWith("*");
+            bool isExact = !isAllExcept && selectedStreamList[0].EndsWith("#");
 
             // With any other marker, the result is empty. A stream that matches several tokens is
             // returned once.
-            var outputStream = isStartWith ? streamList.ToList() : new List<StreamDefinition>();
+            var outputStream = isAllExcept ? streamList.ToList() : new List<StreamDefinition>();
 
             for (int i = 1; i < selectedStreamList.Count; i++)
             {
                 var hwid = selectedStreamList[i];
 
-                if (isDontClude)
+                if (isContains)
                 {
                     hwid = hwid.Replace("!", "");
                     outputStream.AddRange(streamList.Where(s => (s.Hwid ?? "").Contains(hwid) || s.Name.Contains(hwid)));
                 }
-                else if (isEndWith)
+                else if (isExact)
                 {
                     outputStream.AddRange(streamList.Where(s => (hwid.Equals(s.Hwid) || s.Name.Equals(hwid))));
                 }
-                else if (isStartWith)
+                else if (isAllExcept)
                 {
                     outputStream.RemoveAll(s => s.Name.Equals(hwid));
                 }                
