@@ -10,7 +10,7 @@ namespace TaltaVo.Models
     {
         public RecordingStorage()
         {
-            StorageDiskDetails = new List<Models.StorageDiskDetail>();
+            StorageDiskDetails = new List<StorageDiskDetail>();
         }
 
         public string Id { get; set; }

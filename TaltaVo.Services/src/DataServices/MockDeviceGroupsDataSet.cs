@@ -33,12 +33,12 @@ namespace TaltaVo.Services.DataServices
 
         #region Private 
 
-        private static void GenerateGroups(int groupCountToGenerate, int memberCountToGenerate, bool includeChildGroups, bool randomServerCount)
+        private static void GenerateGroups(int groupCountToGenerate, int memberCountToGenerate, bool includeChildGroups, bool randomCounts)
         {
             Random rnd = new Random();
             // Random.Next excludes its upper bound, so with random set the count falls between 1
             // and groupCount-1, and a groupCount of 1 or less throws.
-            int groupCount = randomServerCount ? rnd.Next(1, groupCountToGenerate) : groupCountToGenerate;
+            int groupCount = randomCounts ? rnd.Next(1, groupCountToGenerate) : groupCountToGenerate;
             // Between 1 and 29 child groups go under every top-level group, and all of them share
             // this one count.
             int childGroupCount = includeChildGroups ? rnd.Next(1, 30) : 0;
@@ -46,11 +46,11 @@ namespace TaltaVo.Services.DataServices
             // members over 7 children gives 14 each. Any result below 2 makes the random draw on
             // the next line throw.
             int totalMemberCount = includeChildGroups ? memberCountToGenerate / childGroupCount : memberCountToGenerate;
-            int memberCount = randomServerCount ? rnd.Next(1, totalMemberCount) : totalMemberCount;
+            int memberCount = randomCounts ? rnd.Next(1, totalMemberCount) : totalMemberCount;
 
-            for (int serverIndex = 0; serverIndex < groupCount; serverIndex++)
+            for (int groupIndex = 0; groupIndex < groupCount; groupIndex++)
             {
-                var group = CreateDeviceGroup(serverIndex + 1, string.Empty);
+                var group = CreateDeviceGroup(groupIndex + 1, string.Empty);
 
                 // With child groups, the parent is added first and holds no members of its own, so
                 // members sit only on the children and each parent comes before its children in
@@ -59,16 +59,16 @@ namespace TaltaVo.Services.DataServices
                 {
                     DeviceGroupModels.Add(group);
 
-                    for (int groupIndex = 0; groupIndex < childGroupCount; groupIndex++)
+                    for (int childIndex = 0; childIndex < childGroupCount; childIndex++)
                     {
-                        var childGroup = CreateDeviceGroup(groupIndex + 1, group.Id);
-                        GenerateGroupMembers(childGroup, memberCount, randomServerCount);
+                        var childGroup = CreateDeviceGroup(childIndex + 1, group.Id);
+                        GenerateGroupMembers(childGroup, memberCount, randomCounts);
                         DeviceGroupModels.Add(childGroup);
                     }
                 }
                 else
                 {
-                    GenerateGroupMembers(group, memberCount, randomServerCount);
+                    GenerateGroupMembers(group, memberCount, randomCounts);
                     DeviceGroupModels.Add(group);
                 }
             }

@@ -35,24 +35,24 @@ namespace TaltaVo.Services.DataServices
 
         #region Private 
 
-        private static void GenerateServers(int serverCountToGenerate, int hardwareCountToGenerate, int deviceCountToGenerate, bool randomServerCount)
+        private static void GenerateServers(int serverCountToGenerate, int hardwareCountToGenerate, int deviceCountToGenerate, bool randomCounts)
         {
             Random rnd = new Random();
             // The upper bound is exclusive, so random counts fall between 1 and n-1, and any count
             // of 1 or less throws when random is set. This applies to the hardware and device
             // counts too, which are drawn again for each server and each hardware unit.
-            int serverCount = randomServerCount ? rnd.Next(1, serverCountToGenerate) : serverCountToGenerate;
+            int serverCount = randomCounts ? rnd.Next(1, serverCountToGenerate) : serverCountToGenerate;
 
             for (int serverIndex = 0; serverIndex < serverCount; serverIndex++)
             {
                 var serverModel = CreateServerModel(serverIndex + 1);
-                int hardwareCount = randomServerCount ? rnd.Next(1, hardwareCountToGenerate) : hardwareCountToGenerate;
+                int hardwareCount = randomCounts ? rnd.Next(1, hardwareCountToGenerate) : hardwareCountToGenerate;
 
                 for (int hardwareIndex = 0; hardwareIndex < hardwareCount; hardwareIndex++)
                 {
                     var hardwareModel = CreateHardwareModel(hardwareIndex + 1, serverModel);
 
-                    int deviceCount = randomServerCount ? rnd.Next(1, deviceCountToGenerate) : deviceCountToGenerate;
+                    int deviceCount = randomCounts ? rnd.Next(1, deviceCountToGenerate) : deviceCountToGenerate;
 
                     for (int deviceIndex = 0; deviceIndex < deviceCount; deviceIndex++)
                     {
@@ -76,8 +76,7 @@ namespace TaltaVo.Services.DataServices
             {
                 Name = string.Format("Server #{0}", index)
             };
-            Guid guid = Guid.NewGuid();
-            serverModel.Id = guid.ToString();
+            serverModel.Id = Guid.NewGuid().ToString();
             return serverModel;
         }
 
@@ -118,7 +117,7 @@ namespace TaltaVo.Services.DataServices
 
             deviceModel.DeviceType = deviceType;
             deviceModel.ServerName = hardwareModel.ServerName;
-            deviceModel.StorageId = System.Guid.NewGuid().ToString();
+            deviceModel.StorageId = Guid.NewGuid().ToString();
             deviceModel.StorageName = serialNumberAndProductNameAndFirmwareVersion;
             // This copies the parent's Enabled value at creation time, so later changes to the
             // hardware do not reach the device.
