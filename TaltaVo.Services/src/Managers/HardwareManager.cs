@@ -352,8 +352,8 @@ namespace TaltaVo.Services.Managers
                                 }
                             }
 
-                            // The result is not used here; the call is kept for whatever
-                            // StorageManager does with the server list it is given.
+                            // Attaches each server's recording storages and archive disks; the
+                            // returned list is not needed here.
                             StorageManager.GetServerStorageDetails(serverResponse);
 
                             Logger.InfoFormat("Get Hardware listings response {0}", serverResponse.Count);
